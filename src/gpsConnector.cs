@@ -47,6 +47,7 @@ namespace locationAlarm
         {
 
             position = args.Position;
+            Program.m.Invoke(updateDataHandler);
             // Either value is null while the GPS is closed or the coordinate is invalid.
             Program.m.longditude = getLongitude();
             Program.m.latitude = getLatitude();
@@ -73,6 +74,7 @@ namespace locationAlarm
         private void gps_DeviceStateChanged(object sender, DeviceStateChangedEventArgs args)
         {
             device = args.DeviceState;
+            Program.m.Invoke(updateDataHandler);
             Program.m.changeBottomPanel(Program.xml.getXMLElement("gpsstarted"));
             // Checks only whether the GPS is open, not the device state just received.
             if (getGpsStatus() == false)
